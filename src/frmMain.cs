@@ -164,12 +164,14 @@ namespace WindowsFormsApplication1
                     currentUnits += 4;
                     // Only the first layer's <data> is checked. An encoding attribute (csv or
                     // base64) means there are no <tile> elements to read, so the map is marked as
-                    // failed and drawn yellow in the list.
+                    // failed and drawn yellow in the list. So is a map whose tileset points to a
+                    // .tsx file, whose tiles and image are not in the map.
                     var mapEncoding = tiledMap.Element("map").Element("layer").Element("data").Attribute("encoding");
-                    if (mapEncoding != null)
+                    bool tsxSource = tiledMap.Descendants("tileset").Any(ts => ts.Attribute("source") != null);
+                    if (mapEncoding != null || tsxSource)
                     {
                         batchRoomSuccessfullyProcessed.Add(item.ToString(), (int)roomStatus.fail);
-                        error = 1;
+                        error = (short)(mapEncoding != null ? 1 : 2);
                         worker.ReportProgress((int)(100 * (currentUnits / totalProgressUnits)));
                     }
                     else
