@@ -15,7 +15,7 @@ namespace WindowsFormsApplication1
     {
         /// <summary>
         /// Per-map tileset tables keyed by tileset name, filled by generateNewGMSBackground and
-        /// cleared after each map.
+        /// cleared before each map.
         /// </summary>
         SortedList<string, int> listBGFirstGID = new SortedList<string, int>();
         SortedList<string, int> listBGWidth = new SortedList<string, int>();
@@ -170,7 +170,11 @@ namespace WindowsFormsApplication1
                     bool tsxSource = tiledMap.Descendants("tileset").Any(ts => ts.Attribute("source") != null);
                     if (mapEncoding != null || tsxSource)
                     {
-                        batchRoomSuccessfullyProcessed.Add(item.ToString(), (int)roomStatus.fail);
+                        // The list is drawn on the UI thread while this worker adds results.
+                        lock (batchRoomSuccessfullyProcessed)
+                        {
+                            batchRoomSuccessfullyProcessed.Add(item.ToString(), (int)roomStatus.fail);
+                        }
                         error = (short)(mapEncoding != null ? 1 : 2);
                         worker.ReportProgress((int)(100 * (currentUnits / totalProgressUnits)));
                     }
@@ -180,6 +184,16 @@ namespace WindowsFormsApplication1
                         // Relative image paths in the tilesets are resolved against this folder,
                         // so it must be set before generateNewGMSBackground runs.
                         currentProcessingDirectory = Path.GetDirectoryName(item.ToString());
+
+                        // The tileset tables are per map, because firstgid values differ between
+                        // maps. Clearing them before each map lets it reuse tileset names without
+                        // tripping the duplicate-name check, even after a batch that ended early.
+                        listBGFirstGID.Clear();
+                        listBGWidth.Clear();
+                        listBGHeight.Clear();
+                        mapBGImageWidth.Clear();
+                        mapBGMargin.Clear();
+                        mapBGSpacing.Clear();
                         var tilesets = from ts in tiledMap.Descendants("tileset") select ts;                        
 
                         foreach (XElement xe in tilesets.ToList())
@@ -189,19 +203,18 @@ namespace WindowsFormsApplication1
                             worker.ReportProgress((int)(100 * (currentUnits / totalProgressUnits)));
                         }
 
-                        this.generateNewGMSRoom(Path.GetFileNameWithoutExtension(item.ToString()), tiledMap);
-                        batchRoomSuccessfullyProcessed.Add(item.ToString(), (int)roomStatus.success);
+                        // A tileset error requests cancellation. The room would lack that tileset,
+                        // so none is written and the map is recorded as failed.
+                        bool tilesetFailed = worker.CancellationPending;
+                        if (!tilesetFailed)
+                        {
+                            this.generateNewGMSRoom(Path.GetFileNameWithoutExtension(item.ToString()), tiledMap);
+                        }
+                        lock (batchRoomSuccessfullyProcessed)
+                        {
+                            batchRoomSuccessfullyProcessed.Add(item.ToString(), (int)(tilesetFailed ? roomStatus.fail : roomStatus.success));
+                        }
                         worker.ReportProgress((int)(100 * (currentUnits / totalProgressUnits)));
-
-                        // The tileset tables are per map, because firstgid values differ between
-                        // maps. Clearing them lets the next map reuse tileset names without
-                        // tripping the duplicate-name check.
-                        listBGFirstGID.Clear();
-                        listBGWidth.Clear();
-                        listBGHeight.Clear();
-                        mapBGImageWidth.Clear();
-                        mapBGMargin.Clear();
-                        mapBGSpacing.Clear();
                     }
                     roomsProcessed++;
                 }                                
@@ -393,17 +406,12 @@ namespace WindowsFormsApplication1
                     {
                         var layerProperties = from p in xlayer.Element("properties").Descendants("property") select p; //Check to see if the layer has a property attribute
 
-                        // The last property in the list decides. Any property not named "depth"
-                        // after a "depth" property resets the layer to startingDepth.
+                        // Properties not named "depth" leave the depth as it is.
                         foreach (XElement xprop in layerProperties) //For each property a layer has... (We are looking for "depth")
                         {
                             if ((string)xprop.Attribute("name") == "depth") //If "depth" is found, the layer has a forced depth in Tiled
                             {
                                 currentDepth = (int)xprop.Attribute("value"); //Assign the layer the forced depth
-                            }
-                            else
-                            {
-                                currentDepth = startingDepth; //The property is not "depth" so assign the layer default depth value
                             }
                         }
                     }
@@ -417,7 +425,7 @@ namespace WindowsFormsApplication1
 
                     foreach (XElement xtile in object1.ToList())
                     {
-                        tileGID = (long)xtile.Attribute("gid"); //Get the GID of the tile in question
+                        tileGID = (long?)xtile.Attribute("gid") ?? 0; //Get the GID of the tile in question
 
                         if (tileGID > 0) //Check to see if the tile is not blank
                         {
@@ -495,9 +503,9 @@ namespace WindowsFormsApplication1
 
                             // Subtracting firstgid makes the first tile of the tileset index 0.
                             long backgroundGIDAnchorPoint = tileGID - clippedTileX; //Normalizes GIDs to a starting tile value, which makes subsequent calculations easier
-                            // Tiles per tileset row. Example: a 256 px image, margin 0, 32 px
-                            // tiles and spacing 0 give 8 columns.
-                            double firstTileRow = Math.Round((double)(bgfWidth - bgiMargin) / (bgWidth + bgiSpacing)); //Calculates how many tiles are on each row of the tileset
+                            // Tiles per tileset row; the last tile has no spacing after it. Example:
+                            // a 256 px image, margin 0, 32 px tiles and spacing 0 give 8 columns.
+                            double firstTileRow = Math.Floor((double)(bgfWidth - bgiMargin + bgiSpacing) / (bgWidth + bgiSpacing)); //Calculates how many tiles are on each row of the tileset
                             // Continuing the example, firstgid 1 and GID 11 give index 10, so the
                             // tile is in column 2 and row 1. That places xo at 64 and yo at 32.
                             long xpos = (backgroundGIDAnchorPoint % (int)firstTileRow); //Which column of the tileset the tile exists in
@@ -825,7 +833,7 @@ namespace WindowsFormsApplication1
                     ItemBrush = new SolidBrush(isItemSelected ? Color.Goldenrod : Color.Yellow);
                 }
                 g.FillRectangle(ItemBrush, e.Bounds);
-                g.DrawString(lstbx.Items[e.Index].ToString(), e.Font, new SolidBrush(Color.Black), new PointF(e.Bounds.X, e.Bounds.Y));
+                g.DrawString(lstbx.Items[e.Index].ToString(), e.Font, Brushes.Black, new PointF(e.Bounds.X, e.Bounds.Y));
                 e.DrawFocusRectangle();
                 ItemBrush.Dispose();
             }
@@ -835,7 +843,12 @@ namespace WindowsFormsApplication1
         {
             // Returns false only for maps recorded as failed in the last run.
             int wasProcessed;
-            if (batchRoomSuccessfullyProcessed.TryGetValue(room, out wasProcessed))
+            bool recorded;
+            lock (batchRoomSuccessfullyProcessed)
+            {
+                recorded = batchRoomSuccessfullyProcessed.TryGetValue(room, out wasProcessed);
+            }
+            if (recorded)
             {
                 if (wasProcessed == (int)roomStatus.success)
                 {
@@ -867,6 +880,10 @@ namespace WindowsFormsApplication1
         private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Runs on the UI thread after the batch, whether it finished, was cancelled or threw.
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message, "Tiled Importer for Game Maker Studio", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+            }
             TaskProgress.Value = 0;
             toggleControls(true);
             BatchList.Refresh();

@@ -161,12 +161,12 @@ namespace WindowsFormsApplication1.Tests
         }
 
         [Theory]
-        [InlineData("encoded", "One or more maps are not in XML format and cannot be processed.", "1 map converted.")]
-        [InlineData("duplicate", "Two tilesets in a map may not share the same name.", "Operation canceled.")]
-        [InlineData("missing", "Image missing.png not found!", "Operation canceled.")]
-        [InlineData("outside", "Tileset name ..\\evil cannot be used as a file name in the destination folder.", "Operation canceled.")]
-        [InlineData("rotated", "Rotated tiles detected! You cannot properly convert maps with rotated files.\n\nAborting layer.", "1 map converted.")]
-        public void Batch_ReportsEachFault(string fault, string message, string status)
+        [InlineData("encoded", "One or more maps are not in XML format and cannot be processed.", "1 map converted.", true)]
+        [InlineData("duplicate", "Two tilesets in a map may not share the same name.", "Operation canceled.", true)]
+        [InlineData("missing", "Image missing.png not found!", "Operation canceled.", true)]
+        [InlineData("outside", "Tileset name ..\\evil cannot be used as a file name in the destination folder.", "Operation canceled.", true)]
+        [InlineData("rotated", "Rotated tiles detected! You cannot properly convert maps with rotated files.\n\nAborting layer.", "1 map converted.", false)]
+        public void Batch_ReportsEachFault(string fault, string message, string status, bool failed)
         {
             Ui(() =>
             {
@@ -174,9 +174,28 @@ namespace WindowsFormsApplication1.Tests
                 Find<ListBox>("BatchList").Items.Add(Variant(fault));
                 Batch();
                 Assert.Equal(status, Find<Label>("StatusLabel").Text);
+                Assert.Equal((failed ? Color.Yellow : Color.White).ToArgb(), Colours(Find<ListBox>("BatchList")).Single());
             });
             Assert.Equal(new[] { message }, messages);
+            Assert.Equal(!failed, File.Exists(Path.Combine(dest, fault + ".room.gmx")));
             Assert.False(File.Exists(Path.Combine(temp, "evil.background.gmx")));
+        }
+
+        [Fact]
+        public void Batch_ReportsWorkerErrorAndNextBatchStartsClean()
+        {
+            Ui(() =>
+            {
+                Find<TextBox>("DestinationFolderBox").Text = dest;
+                ListBox list = Find<ListBox>("BatchList");
+                list.Items.Add(Variant("unreachable"));
+                Batch();
+                list.Items[0] = Variant("ortho");
+                Batch();
+                Assert.Equal("1 map converted.", Find<Label>("StatusLabel").Text);
+            });
+            Assert.Contains(Path.Combine("gone", "tiles.png"), messages.Single());
+            Assert.Equal(6, Tiles("ortho").Length);
         }
 
         [Fact]
@@ -331,6 +350,7 @@ namespace WindowsFormsApplication1.Tests
                 case "tsx": tileset.ReplaceAll(new XAttribute("firstgid", 1), new XAttribute("source", "ground.tsx")); break;
                 case "duplicate": map.Root.Elements("tileset").Last().SetAttributeValue("name", "ground"); break;
                 case "missing": tileset.Element("image").SetAttributeValue("source", "missing.png"); break;
+                case "unreachable": tileset.Element("image").SetAttributeValue("source", "gone/tiles.png"); break;
                 case "outside": map.Root.Elements("tileset").Last().SetAttributeValue("name", "..\\evil"); break;
                 case "rotated": data.Element("tile").SetAttributeValue("gid", 0x20000001); break;
             }
