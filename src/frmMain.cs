@@ -247,12 +247,12 @@ namespace WindowsFormsApplication1
         private void generateNewGMSRoom(string filename, XDocument tiledMap)
         {
             //Variables pertaining to the entire map
-            int bgfWidth;
+            int bgImageWidth;
             int gmsTilesPlaced = 0;
 
             //Variables pertaining to the map's tilesets
-            int bgiMargin;
-            int bgiSpacing;
+            int bgMargin;
+            int bgSpacing;
             
             //Variables pertaining to each non-empty tile in a map layer's <data/>
             int bgWidth;
@@ -260,8 +260,8 @@ namespace WindowsFormsApplication1
             int tileX;
             int tileY;
             long tileGID;
-            string clippedTileGID;
-            int clippedTileX;
+            string tileBGName;
+            int tileBGFirstGID;
 
             // One room file is written per <map> element, named after the .tmx file. The tileset
             // tables must already be filled for this map by generateNewGMSBackground.
@@ -393,9 +393,9 @@ namespace WindowsFormsApplication1
                 // This is the base for tile ids and names in the room file.
                 int bgId = 10000001;
 
-                var tileSets = from ts in tiledMap.Descendants("layer") select ts;
+                var layers = from layer in tiledMap.Descendants("layer") select layer;
 
-                foreach (XElement xlayer in tileSets.ToList()) //For each layer in the map
+                foreach (XElement xlayer in layers.ToList()) //For each layer in the map
                 {
                     int columnsInLayer = (int)xlayer.Attribute("width"); //Get the width of the layer
                     int rowsInLayer = (int)xlayer.Attribute("height"); //Get the height of the layer
@@ -421,16 +421,16 @@ namespace WindowsFormsApplication1
 
                     // Only layers stored as plain <tile> elements are read. Encoded data is
                     // filtered out before this point by processMaps.
-                    var object1 = from p in xlayer.Element("data").Descendants("tile") select p; //Target any available tile per layer
+                    var layerTiles = from p in xlayer.Element("data").Descendants("tile") select p; //Target any available tile per layer
 
-                    foreach (XElement xtile in object1.ToList())
+                    foreach (XElement xtile in layerTiles.ToList())
                     {
                         tileGID = (long?)xtile.Attribute("gid") ?? 0; //Get the GID of the tile in question
 
                         if (tileGID > 0) //Check to see if the tile is not blank
                         {
-                            clippedTileGID = "";
-                            clippedTileX = 0;
+                            tileBGName = "";
+                            tileBGFirstGID = 0;
                             long bitFlags = 0;
 
                             // Bits 31, 30 and 29 of a TMX GID are the horizontal flip, vertical
@@ -490,31 +490,31 @@ namespace WindowsFormsApplication1
                                 if (tileGID >= bgFGID.Value && highestFirstGID < bgFGID.Value) //And if the tile's GID is higher than the background's FGID, and the FGID of the previously found background...
                                 {
                                     highestFirstGID = bgFGID.Value;
-                                    clippedTileGID = bgFGID.Key; // The name of the target background
-                                    clippedTileX = bgFGID.Value; //GID of the first background
+                                    tileBGName = bgFGID.Key; // The name of the target background
+                                    tileBGFirstGID = bgFGID.Value; //GID of the first background
                                 }
                             }
 
-                            listBGWidth.TryGetValue(clippedTileGID, out bgWidth); //Get the tile width of the target background
-                            listBGHeight.TryGetValue(clippedTileGID, out bgHeight); //Get the tile height of the target background
-                            mapBGImageWidth.TryGetValue(clippedTileGID, out bgfWidth); //Get the image width of the target background
-                            mapBGMargin.TryGetValue(clippedTileGID, out bgiMargin); //Get the margin of the target background
-                            mapBGSpacing.TryGetValue(clippedTileGID, out bgiSpacing); //Get the spacing of the target background
+                            listBGWidth.TryGetValue(tileBGName, out bgWidth); //Get the tile width of the target background
+                            listBGHeight.TryGetValue(tileBGName, out bgHeight); //Get the tile height of the target background
+                            mapBGImageWidth.TryGetValue(tileBGName, out bgImageWidth); //Get the image width of the target background
+                            mapBGMargin.TryGetValue(tileBGName, out bgMargin); //Get the margin of the target background
+                            mapBGSpacing.TryGetValue(tileBGName, out bgSpacing); //Get the spacing of the target background
 
                             // Subtracting firstgid makes the first tile of the tileset index 0.
-                            long backgroundGIDAnchorPoint = tileGID - clippedTileX; //Normalizes GIDs to a starting tile value, which makes subsequent calculations easier
+                            long tileIndex = tileGID - tileBGFirstGID; //Normalizes GIDs to a starting tile value, which makes subsequent calculations easier
                             // Tiles per tileset row; the last tile has no spacing after it. Example:
                             // a 256 px image, margin 0, 32 px tiles and spacing 0 give 8 columns.
-                            double firstTileRow = Math.Floor((double)(bgfWidth - bgiMargin + bgiSpacing) / (bgWidth + bgiSpacing)); //Calculates how many tiles are on each row of the tileset
+                            double tilesPerRow = Math.Floor((double)(bgImageWidth - bgMargin + bgSpacing) / (bgWidth + bgSpacing)); //Calculates how many tiles are on each row of the tileset
                             // Continuing the example, firstgid 1 and GID 11 give index 10, so the
                             // tile is in column 2 and row 1. That places xo at 64 and yo at 32.
-                            long xpos = (backgroundGIDAnchorPoint % (int)firstTileRow); //Which column of the tileset the tile exists in
-                            long ypos = (backgroundGIDAnchorPoint / (int)firstTileRow); //Which row of the tileset the tile exists in
-                            long bgToXOrigin = (xpos * (bgWidth + bgiSpacing) + bgiMargin); //Calculate the X value of the tile in the sprite
-                            long bgToYOrigin = (ypos * (bgHeight + bgiSpacing) + bgiMargin); //Calculate the Y value of the tile in the sprite
+                            long xpos = (tileIndex % (int)tilesPerRow); //Which column of the tileset the tile exists in
+                            long ypos = (tileIndex / (int)tilesPerRow); //Which row of the tileset the tile exists in
+                            long bgToXOrigin = (xpos * (bgWidth + bgSpacing) + bgMargin); //Calculate the X value of the tile in the sprite
+                            long bgToYOrigin = (ypos * (bgHeight + bgSpacing) + bgMargin); //Calculate the Y value of the tile in the sprite
 
-                            int xtemp;
-                            int ytemp;
+                            int roomX;
+                            int roomY;
 
                             if (isometric == "-1")
                             {
@@ -523,39 +523,39 @@ namespace WindowsFormsApplication1
                                 // 64x32 tiles gives baseX 288, so tile (0,0) sits at x 288 for a
                                 // 64 px wide tile image. Wider tile images are centred on the
                                 // cell.
-                                xtemp = baseX - (tileY * (tilewidth / 2)) + (tileX * (tilewidth / 2)) - ((bgWidth - tilewidth) / 2); //If isometric, normalize x to a center of 0 and base it on the width of the tile
-                                ytemp = baseY + (tileY * (tileheight / 2)) + (tileX * (tileheight / 2)) - ((bgHeight - tileheight) / 2); // If isometric, normalize y to 0 and base it on the height of the tile
+                                roomX = baseX - (tileY * (tilewidth / 2)) + (tileX * (tilewidth / 2)) - ((bgWidth - tilewidth) / 2); //If isometric, normalize x to a center of 0 and base it on the width of the tile
+                                roomY = baseY + (tileY * (tileheight / 2)) + (tileX * (tileheight / 2)) - ((bgHeight - tileheight) / 2); // If isometric, normalize y to 0 and base it on the height of the tile
                             }
                             else
                             {
-                                xtemp = (tileX * tilewidth);
+                                roomX = (tileX * tilewidth);
                                 // Tiles taller than the map grid are anchored to the bottom of
                                 // their cell. Example: tileheight 16, bgHeight 32 and row 3 give y
                                 // 32 rather than 48.
-                                ytemp = (tileY * tileheight) - (bgHeight - tileheight);
+                                roomY = (tileY * tileheight) - (bgHeight - tileheight);
 
                                 // A negative scale mirrors the tile around its origin, so the
                                 // origin is moved by the tile size to keep the mirrored image
                                 // inside the same cell.
                                 if (scaleX != 1 && scaleY != 1) //Horizontal and vertical flip, add width and height accordingly
                                 {
-                                    xtemp += bgWidth;
-                                    ytemp += bgHeight;
+                                    roomX += bgWidth;
+                                    roomY += bgHeight;
                                 }
                                 else if (scaleX != 1) //Horizontal flip, add width accordingly
                                 {
-                                    xtemp += bgWidth;
+                                    roomX += bgWidth;
                                 }
                                 else if (scaleY != 1) //Vertical flip, add height accordingly
                                 {
-                                    ytemp += bgHeight;
+                                    roomY += bgHeight;
                                 }
                             }
 
                             basicRoomConfig.Add(new XElement("tile", //Write a tile to the new file
-                                new XAttribute("bgName", clippedTileGID), // "background/bg_old"
-                                new XAttribute("x", xtemp), // xLayer * tilewidth
-                                new XAttribute("y", ytemp), // yLayer * tileheight
+                                new XAttribute("bgName", tileBGName), // "background/bg_old"
+                                new XAttribute("x", roomX), // xLayer * tilewidth
+                                new XAttribute("y", roomY), // yLayer * tileheight
                                 new XAttribute("w", bgWidth), // bgWidth
                                 new XAttribute("h", bgHeight), // bgHeight
                                 new XAttribute("xo", bgToXOrigin), // x origin on old background 
