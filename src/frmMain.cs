@@ -738,28 +738,28 @@ namespace WindowsFormsApplication1
 
         private void AddButton_Click(object sender, EventArgs e)
         {
-            OpenFileDialog userImage = new OpenFileDialog();
-            userImage.Multiselect = true;
-            userImage.Filter = "Tiled Map Files|*.tmx";
-            userImage.FilterIndex = 0;
+            OpenFileDialog mapDialog = new OpenFileDialog();
+            mapDialog.Multiselect = true;
+            mapDialog.Filter = "Tiled Map Files|*.tmx";
+            mapDialog.FilterIndex = 0;
 
-            if (userImage.ShowDialog() == DialogResult.OK)
+            if (mapDialog.ShowDialog() == DialogResult.OK)
             {
                 // The set drops files that are already in the list. The list is then rebuilt from
                 // the set.
-                HashSet<string> sourceImagePath = new HashSet<string>();
-                foreach (string filename in userImage.FileNames)
+                HashSet<string> mapPaths = new HashSet<string>();
+                foreach (string filename in mapDialog.FileNames)
                 {
-                    sourceImagePath.Add(filename);
+                    mapPaths.Add(filename);
                 }
 
                 foreach (var item in BatchList.Items)
                 {
-                    sourceImagePath.Add(item.ToString());
+                    mapPaths.Add(item.ToString());
                 }
                 BatchList.Items.Clear();
 
-                foreach (string filepath in sourceImagePath)
+                foreach (string filepath in mapPaths)
                 {
                     BatchList.Items.Add(filepath);
                 }
