@@ -17,7 +17,7 @@ namespace WindowsFormsApplication1
 
         private void InitializeComponent()
         {
-            this.AddButton = new System.Windows.Forms.GroupBox();
+            this.TiledSourceGroupBox = new System.Windows.Forms.GroupBox();
             this.ClearButton = new System.Windows.Forms.Button();
             this.RemoveButton = new System.Windows.Forms.Button();
             this.AddEntryButton = new System.Windows.Forms.Button();
@@ -40,7 +40,7 @@ namespace WindowsFormsApplication1
             this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.aboutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.AddButton.SuspendLayout();
+            this.TiledSourceGroupBox.SuspendLayout();
             this.groupBox3.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.DepthSpacingUpDown)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.InitialDepthUpDown)).BeginInit();
@@ -48,19 +48,19 @@ namespace WindowsFormsApplication1
             this.menuStrip1.SuspendLayout();
             this.SuspendLayout();
             // 
-            // AddButton
+            // TiledSourceGroupBox
             // 
-            this.AddButton.Controls.Add(this.ClearButton);
-            this.AddButton.Controls.Add(this.RemoveButton);
-            this.AddButton.Controls.Add(this.AddEntryButton);
-            this.AddButton.Controls.Add(this.label1);
-            this.AddButton.Controls.Add(this.BatchList);
-            this.AddButton.Location = new System.Drawing.Point(12, 27);
-            this.AddButton.Name = "AddButton";
-            this.AddButton.Size = new System.Drawing.Size(461, 244);
-            this.AddButton.TabIndex = 0;
-            this.AddButton.TabStop = false;
-            this.AddButton.Text = "Tiled Source";
+            this.TiledSourceGroupBox.Controls.Add(this.ClearButton);
+            this.TiledSourceGroupBox.Controls.Add(this.RemoveButton);
+            this.TiledSourceGroupBox.Controls.Add(this.AddEntryButton);
+            this.TiledSourceGroupBox.Controls.Add(this.label1);
+            this.TiledSourceGroupBox.Controls.Add(this.BatchList);
+            this.TiledSourceGroupBox.Location = new System.Drawing.Point(12, 27);
+            this.TiledSourceGroupBox.Name = "TiledSourceGroupBox";
+            this.TiledSourceGroupBox.Size = new System.Drawing.Size(461, 244);
+            this.TiledSourceGroupBox.TabIndex = 0;
+            this.TiledSourceGroupBox.TabStop = false;
+            this.TiledSourceGroupBox.Text = "Tiled Source";
             // 
             // ClearButton
             // 
@@ -305,7 +305,7 @@ namespace WindowsFormsApplication1
             this.Controls.Add(this.groupBox1);
             this.Controls.Add(this.ImportMapButton);
             this.Controls.Add(this.groupBox3);
-            this.Controls.Add(this.AddButton);
+            this.Controls.Add(this.TiledSourceGroupBox);
             this.Controls.Add(this.menuStrip1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
             this.MainMenuStrip = this.menuStrip1;
@@ -315,8 +315,8 @@ namespace WindowsFormsApplication1
             this.Text = "Tiled Importer for Game Maker Studio";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.frmMain_FormClosing);
             this.Load += new System.EventHandler(this.frmMain_Load);
-            this.AddButton.ResumeLayout(false);
-            this.AddButton.PerformLayout();
+            this.TiledSourceGroupBox.ResumeLayout(false);
+            this.TiledSourceGroupBox.PerformLayout();
             this.groupBox3.ResumeLayout(false);
             this.groupBox3.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.DepthSpacingUpDown)).EndInit();
@@ -332,7 +332,7 @@ namespace WindowsFormsApplication1
 
         #endregion
 
-        private System.Windows.Forms.GroupBox AddButton;
+        private System.Windows.Forms.GroupBox TiledSourceGroupBox;
         private System.Windows.Forms.GroupBox groupBox3;
         private System.Windows.Forms.NumericUpDown InitialDepthUpDown;
         private System.Windows.Forms.Label label4;
