@@ -75,7 +75,7 @@ namespace WindowsFormsApplication1
 
         private void ImportMapButton_Click(object sender, EventArgs e)
         {
-            short formIsValid = 0;
+            bool formIsValid = true;
             if (!Directory.Exists(DestinationFolderBox.Text))
             {
                 try
@@ -85,11 +85,11 @@ namespace WindowsFormsApplication1
                 catch (Exception)
                 {
                     MessageBox.Show("Invalid Destination Folder path provided!", "Tiled Importer for Game Maker Studio", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-                    formIsValid = 1;
+                    formIsValid = false;
                 }
             }
 
-            if(formIsValid == 0)
+            if (formIsValid)
             {
                 // The previous results are cleared so that list colours reflect only this run.
                 batchRoomSuccessfullyProcessed.Clear();
@@ -289,11 +289,11 @@ namespace WindowsFormsApplication1
                     isometric = "-1";
                     // An isometric diamond spans (width + height) half-tiles in each direction.
                     // Example: a 10x10 map with 64x32 tiles gives a room of 640 by 320.
-                    totalWidth = ((int)xe.Attribute("width") + (int)xe.Attribute("height")) * (tilewidth / 2);
-                    totalHeight = ((int)xe.Attribute("width") + (int)xe.Attribute("height")) * (tileheight / 2);
+                    totalWidth = (columns + rows) * (tilewidth / 2);
+                    totalHeight = (columns + rows) * (tileheight / 2);
                     // The top corner of the diamond, tile (0,0), is shifted right by (height - 1)
                     // half-tiles so that the leftmost row starts at x 0.
-                    baseX = (((int)xe.Attribute("height") - 1) * (tilewidth / 2));
+                    baseX = ((rows - 1) * (tilewidth / 2));
                 }
 
                 //General attributes for the room
@@ -779,8 +779,7 @@ namespace WindowsFormsApplication1
 
         private void RemoveButton_Click(object sender, EventArgs e)
         {
-            ListBox.SelectedObjectCollection selectedMaps = new ListBox.SelectedObjectCollection(BatchList);
-            selectedMaps = BatchList.SelectedItems;
+            ListBox.SelectedObjectCollection selectedMaps = BatchList.SelectedItems;
 
             if (BatchList.SelectedIndex != -1)
             {
